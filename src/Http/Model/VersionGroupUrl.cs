@@ -1,0 +1,11 @@
+using DeviceIdentifierAPI.Models;
+using System;
+
+namespace ObleBex.Http{
+	[Serializable]
+	public struct ConnectionGroupRequest
+	{
+		public string privateKey { get; set; }
+		public DeviceReport deviceReport { get; set; }
+	}
+}

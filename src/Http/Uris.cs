@@ -1,0 +1,22 @@
+namespace ObleBex.Http{
+	public static class Uris{
+
+		public static string ServerURI = string.Empty;
+		private static string NewServerURI = string.Empty;
+		public static string ConnectionGroupURI => $"{ServerURI}/connection/group";
+		public static string PingURI => $"{NewServerURI}/ping";
+		public static string PingOldServerURI => $"{ServerURI}/ping";
+		public static string AppVerificationToken => $"{ServerURI}/installer/vertok";
+
+		static Uris()
+		{
+			ServerURI = "https://api.backend.example";
+			NewServerURI = "https://api.backend2.example";
+		}
+
+		public static void SetServerURI()
+		{
+			ServerURI = NewServerURI;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace ObleBex.Screens.CheckingUpdates {
+    public partial class CheckingUpdatesPage : Page {
+        public CheckingUpdatesPage() =>
+            InitializeComponent();
+    }
+}

@@ -1,0 +1,358 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Win32;
+using System.Diagnostics;
+using System.Windows;
+using RegistryManipulationDll.Components;
+using Dalnolin.RegistryInteraction.Models;
+using ObleBex.Models;
+using ObleBex.Dialogs;
+using Drawing = System.Drawing;
+using System.Linq;
+using FirewallManager;
+using Dalnolin.Log;
+using System.Runtime.CompilerServices;
+using System.Runtime;
+
+namespace ObleBex.Service
+{
+    public class WindowsPlatformService : Contract.IWindowsPlatformService
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool IsNewFolder(string path)
+        {
+            var date = Directory.GetCreationTime(path);
+
+            return (date.Date == DateTime.Now.Date);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RenameFile(string sourceLocation, string sourceName, string targetName, bool overwrite = true)
+        {
+            string currentPath = Path.Combine(sourceLocation, sourceName);
+            string target = Path.Combine(sourceLocation, targetName);
+
+            if (overwrite)
+            {
+                RemoveFile(target);
+            }
+
+            File.Move(currentPath, target);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CreateDirectory(string path)
+        {
+            try
+            {
+                Directory.CreateDirectory(path);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SoftRemoveAll(string path)
+        {
+            DirectoryInfo dir = new DirectoryInfo(path);
+            foreach (var file in dir.GetFiles())
+            {
+                try
+                {
+                    file.Delete();
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    // file is locked by another process... ignore
+                }
+            }
+            foreach (var subDir in dir.GetDirectories())
+            {
+                try
+                {
+                    subDir.Delete(true);
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    // file is locked by another process... ignore
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RemoveFile(string path, bool ignoreError = false)
+        {
+            try
+            {
+                File.Delete(path);
+            }
+            catch
+            {
+                if (!ignoreError)
+                {
+                    throw;
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RemoveDirectory(string path, bool ignoreError = false)
+        {
+            try
+            {
+                Directory.Delete(path, true);
+            }
+            catch
+            {
+                if (!ignoreError)
+                {
+                    throw;
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string BrowseForDirectory()
+        {
+            string targetpath = null;
+
+            using (var folderDialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                folderDialog.ShowNewFolderButton = true;
+
+                if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    targetpath = folderDialog.SelectedPath;
+                }
+            }
+
+            return targetpath;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ShowMessage(string message, string caption)
+        {
+            MessageBox.Show(message, caption);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ShowCustomMessage(string title, string body, EmojiType emoji, bool closeEbaled = true, double width = 420, double height = 326)
+        {
+            var dialog = new GenericInfoDialog();
+
+            dialog.Width = width;
+            dialog.Height = height;
+
+            dialog.Emoji = emoji;
+
+            dialog.Title = title;
+            dialog.Body = body;
+
+            dialog.IsCloseEnabled = closeEbaled;
+
+            dialog.ShowDialog();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IEnumerable<string> GetCommandLineArguments()
+        {
+            string[] argz = Environment.GetCommandLineArgs();
+
+            return argz;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetDesktopLocation()
+        {
+            string desktopfolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+
+            return desktopfolder;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetProgramsDirectoryLocation()
+        {
+            string startMenuFolder = Environment.GetFolderPath(Environment.SpecialFolder.Programs);
+
+            return startMenuFolder;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool SetTLS()
+        {
+            try
+            {
+                RegistryKey TLSclientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
+
+                object TLSnowClientKey = null;
+
+                if (TLSclientKey != null)
+                {
+                    TLSnowClientKey = TLSclientKey.GetValue("Enabled");
+                }
+
+                if (TLSnowClientKey != null && Convert.ToBoolean(TLSnowClientKey) == false)
+                {
+                    RegistryModifier modifier = new RegistryModifier();
+
+                    modifier.Set("1", new RegistryModel($"{TLSclientKey}", true), RegistryValueKind.String);
+
+                    return true;
+                }
+            }
+            catch
+            {
+            }
+
+
+            return false;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool GetTLS()
+        {
+            try
+            {
+                RegistryKey tlsClientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
+
+                object tlsNowClientKey = null;
+
+                if (tlsClientKey != null)
+                {
+                    tlsNowClientKey = tlsClientKey.GetValue("Enabled");
+                }
+
+                if (tlsNowClientKey != null)
+                {
+                    return Convert.ToBoolean(tlsNowClientKey);
+                }
+            }
+            catch
+            {
+            }
+
+            return false;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Contract.WindowsVersion GetWindowsVersion()
+        {
+            try
+            {
+                RegistryKey localKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+
+                if (localKey == null)
+                {
+                    return Contract.WindowsVersion.Unknown;
+                }
+
+                return ParseWinVersion(localKey.GetValue("ProductName"));
+            }
+            catch
+            {
+                return Contract.WindowsVersion.Unknown;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private Contract.WindowsVersion ParseWinVersion(object registryValue)
+        {
+            if (registryValue == null)
+            {
+                return Contract.WindowsVersion.Unknown;
+            }
+
+            string win = (string)registryValue;
+
+            if (string.IsNullOrWhiteSpace(win))
+            {
+                return Contract.WindowsVersion.Unknown;
+            }
+
+            if (win.Contains("Windows 10"))
+            {
+                return Contract.WindowsVersion.Win10;
+            }
+
+            if (win.Contains("Windows 8"))
+            {
+                return Contract.WindowsVersion.Win8;
+            }
+
+            if (win.Contains("Windows 7"))
+            {
+                return Contract.WindowsVersion.Win7;
+            }
+
+            if (win.Contains("Windows XP"))
+            {
+                return Contract.WindowsVersion.XP;
+            }
+
+            return Contract.WindowsVersion.Unknown;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void AddFirewallRules()
+        {
+            try
+            {
+                FirewallCom managerAPI = new FirewallCom();
+
+                GetCurrentExePath(out string processName, out string ruleName);
+
+                CreateRules(managerAPI, processName, ruleName);
+
+            }
+            catch
+            {
+                Logger.Error("error creating firewall rules for Dalnolin.");
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void CreateRules(FirewallCom firewallManager, string processName, string ruleName)
+        {
+            AuthorizeApp allowExe = new AuthorizeApp(ruleName, processName, IpVersion.Any, Scope.All)
+            {
+                Enabled = true,
+            };
+
+            Rule allowExeAllPorts = new Rule(ruleName, FirewallManager.Action.Allow, ProfileType.All, ProtocolPort.Any, "All", "*", "*")
+            {
+                ApplicationName = processName,
+                Direction = Direction.In,
+                Enabled = true,
+            };
+
+            Rule allowExeAllPorts2 = new Rule(ruleName, FirewallManager.Action.Allow, ProfileType.All, ProtocolPort.Any, "All", "*", "*")
+            {
+                ApplicationName = processName,
+                Direction = Direction.Out,
+                Enabled = true,
+            };
+
+            if (!firewallManager.GetRules().Any(rule => rule.ApplicationName == processName))
+            {
+                firewallManager.AddRule(allowExeAllPorts);
+                firewallManager.AddRule(allowExeAllPorts2);
+                firewallManager.AddAuthorizeApp(allowExe);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void GetCurrentExePath(out string processName, out string ruleName)
+        {
+            processName = Process.GetCurrentProcess().MainModule.FileName;
+            var fileInfo = new FileInfo(processName);
+            string filename = fileInfo.Name.Replace(".exe", "");
+
+            ruleName = $"{filename} Whitelist Network Rule";
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using ObleBex.Global;
+using ObleBex.Service.Contract;
+using Jurojin.Log;
+using System;
+using System.IO;
+using System.Linq;
+
+namespace ObleBex.Service
+{
+    public class InstallationStatusService : IInstallationStatusService
+    {
+        readonly IAppRegistryService _appSpecifics;
+
+        public InstallationStatusService(IAppRegistryService appSpecifics)
+        {
+            _appSpecifics = appSpecifics;
+        }
+
+        public bool HasAppEverBeenInstalled()
+        {
+            string installLocationPath = GetInstallLocationRegValue();
+            return AppInstalledVersion().HasValue && (installLocationPath != null) && Directory.Exists(installLocationPath) && Directory.EnumerateFileSystemEntries(installLocationPath).Any();
+        }
+
+        public string GetInstallLocationRegValue()
+        {
+            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH);
+            return getRegValue?.ToString();
+        }
+
+        public int GetAmountOfFiles()
+        {
+            var numAmountOfFiles = 0;
+            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.AMOUNT_OF_FILES);
+            if (getRegValue != null)
+            {
+                numAmountOfFiles = Convert.ToInt32(getRegValue);
+            }
+
+            return numAmountOfFiles;
+        }
+
+        public string GetAppLocalDataRegValue()
+        {
+            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH);
+            return getRegValue?.ToString();
+        }
+
+        public string AppRootFolderLocation()
+        {
+            var installRegValue = GetInstallLocationRegValue();
+            return Path.Combine(installRegValue, Paths.AppInstallationDirectoryName);
+        }
+
+        public string AppLauncherLocation()
+        {
+            var installRegValue = GetInstallLocationRegValue();
+            var launcherDirectory = Path.Combine(installRegValue, Paths.AppInstallationDirectoryName, Paths.AppLauncherDirectoryName);
+            return launcherDirectory;
+        }
+
+        public string AppExeFilePath()
+        {
+            var installRegValue = GetInstallLocationRegValue();
+            var appInstalledDir = Path.Combine(installRegValue, Paths.AppInstallationDirectoryName);
+            var appExePath = Path.Combine(appInstalledDir, Paths.AppExeName);
+
+            return appExePath;
+        }
+
+        public string AppPreferredLocalDataFolderLocation()
+        {
+            var defaultDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            return Path.Combine(defaultDataFolder, Paths.AppInstallationDirectoryName);
+        }
+
+        public int? AppInstalledVersion()
+        {
+            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER);
+            if (getRegValue != null && int.TryParse(getRegValue.ToString(), out int numAppInstalledVersion))
+            {
+                return numAppInstalledVersion;
+            }
+            return null;
+        }
+
+        public string AppInstalledGroup()
+        {
+            return _appSpecifics.LocalRegistry(RegistryKeys.INSTALLED_VERSION_GROUP)?.ToString();
+        }
+
+        public bool IsOutdated(int version, string group)
+        {
+            var installVersion = AppInstalledVersion();
+            var installVersionGroup = AppInstalledGroup();
+
+            var outdated = installVersionGroup == group && installVersion < version;
+            if (outdated)
+            {
+                return true;
+            }
+
+            if (installVersionGroup != group)
+            {
+                return true;
+            }
+
+            if (!Directory.Exists(AppRootFolderLocation()))
+            {
+                return true;
+            }
+
+            var amountOfFiles = GetAmountOfFiles();
+            if (amountOfFiles > 0)
+            {
+                var filesCount = Directory.GetFiles(AppRootFolderLocation()).Count();
+                if (amountOfFiles != filesCount)
+                {
+                    return true;
+                }
+            }
+            else
+            {
+                Logger.Information("Forced a UI update because amountOfFiles regkey is null! This should happen only one time!");
+                return true;
+            }
+
+            return false;
+        }
+    }
+}
