@@ -2,6 +2,7 @@ namespace ObleBex.Http{
 	public static class Uris{
 
 		public static string ServerURI = string.Empty;
+		public static bool GUEST_MODE;
 		private static string NewServerURI = string.Empty;
 		public static string ConnectionGroupURI => $"{ServerURI}/connection/group";
 		public static string PingURI => $"{NewServerURI}/ping";

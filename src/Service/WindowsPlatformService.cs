@@ -157,7 +157,7 @@ namespace ObleBex.Service
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IEnumerable<string> GetCommandLineArguments()
+        public string[] GetCommandLineArguments()
         {
             string[] argz = Environment.GetCommandLineArgs();
 

@@ -1,5 +1,5 @@
 using ObleBex.Base;
-using ObleBex.Model;
+using ObleBex.Models;
 using ObleBex.Screens.DownloadUpdates;
 using ObleBex.Screens.Launch;
 using ObleBex.Service.Contract;

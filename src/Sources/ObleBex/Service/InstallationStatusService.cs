@@ -1,6 +1,6 @@
 using ObleBex.Global;
 using ObleBex.Service.Contract;
-using Jurojin.Log;
+using Dalnolin.Log;
 using System;
 using System.IO;
 using System.Linq;

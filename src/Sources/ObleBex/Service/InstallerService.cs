@@ -1,4 +1,4 @@
-using Jurojin.Log;
+using Dalnolin.Log;
 using Ionic.Zip;
 using ObleBex.Global;
 using ObleBex.Screens.InstallUpdates;

@@ -1,6 +1,6 @@
 using ObleBex.Service.Contract;
 using ObleBex.Global;
-using Jurojin.Log;
+using Dalnolin.Log;
 using Microsoft.Win32;
 using System;
 using System.IO;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using ObleBex.Service.Contract;
-using Jurojin.Log;
+using Dalnolin.Log;
 using System.Windows;
 
 namespace ObleBex.Service

@@ -1,6 +1,6 @@
 using ObleBex.Global;
 using ObleBex.Service.Contract;
-using Jurojin.Log;
+using Dalnolin.Log;
 using Microsoft.Win32;
 using System;
 using System.IO;

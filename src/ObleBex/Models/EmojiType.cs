@@ -1,0 +1,7 @@
+namespace ObleBex.Models
+{
+    public enum EmojiType
+    {
+        Oops
+    }
+}

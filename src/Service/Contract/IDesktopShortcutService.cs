@@ -1,0 +1,8 @@
+namespace ObleBex.Service.Contract
+{
+    public interface IDesktopShortcutService
+    {
+        void CreateLauncherShortcuts();
+        void DeleteLauncherShortcuts();
+    }
+}

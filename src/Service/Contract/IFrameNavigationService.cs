@@ -1,0 +1,7 @@
+namespace ObleBex.Service.Contract
+{
+    public interface IFrameNavigationService
+    {
+        void NavigateTo(string pageKey);
+    }
+}

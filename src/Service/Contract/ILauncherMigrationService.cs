@@ -1,0 +1,8 @@
+namespace ObleBex.Service.Contract
+{
+    public interface ILauncherMigrationService
+    {
+        void AddMissingResourcesFromLauncher();
+        void MigrateLauncherIcon();
+    }
+}
