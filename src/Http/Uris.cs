@@ -11,8 +11,8 @@ namespace ObleBex.Http{
 
 		static Uris()
 		{
-			ServerURI = "https://api.backend.example";
-			NewServerURI = "https://api.backend2.example";
+			ServerURI = Properties.Settings.Default.ServerURI;
+			NewServerURI = Properties.Settings.Default.NewServerURI;
 		}
 
 		public static void SetServerURI()

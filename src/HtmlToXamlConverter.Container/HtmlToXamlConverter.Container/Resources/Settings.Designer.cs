@@ -12,5 +12,32 @@ namespace ObleBex.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.backend.example")]
+        public string ServerURI {
+            get {
+                return ((string)(this["ServerURI"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.backend2.example")]
+        public string NewServerURI {
+            get {
+                return ((string)(this["NewServerURI"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string S3ServiceURL {
+            get {
+                return ((string)(this["S3ServiceURL"]));
+            }
+        }
     }
 }

@@ -213,7 +213,8 @@ namespace ObleBex.Service
                             "YOUR_AWS_SECRET_KEY",
                             "jurojin-productive",
                             Endpoints.UsEast2,
-                            60
+                            60,
+                            Properties.Settings.Default.S3ServiceURL
                         )
                     );
             }
