@@ -3,6 +3,7 @@
 using Newtonsoft.Json;
 using ObleBex.Http;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Security.Cryptography;
@@ -36,6 +37,9 @@ namespace Backend
 
         public string PackageUrl => Url + "/packages/" + Path.GetFileName(_packagePath);
 
+        /// <summary>The verification tokens given so far</summary>
+        public List<string> IssuedTokens { get; } = new List<string>();
+
         public void Start()
         {
             _listener.Start();
@@ -62,12 +66,16 @@ namespace Backend
             _listener.Close();
         }
 
-        /// <summary>The token that this server gives for a request's guid</summary>
-        public string VerificationToken(string guid)
+        private string IssueToken(string guid)
         {
             using (var sha = SHA256.Create())
             {
-                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(_tokenSecret + guid))).Replace("-", "");
+                string token = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(_tokenSecret + guid))).Replace("-", "");
+                lock (IssuedTokens)
+                {
+                    IssuedTokens.Add(token);
+                }
+                return token;
             }
         }
 
@@ -101,7 +109,7 @@ namespace Backend
                         Write(response, 400, "A guid is needed");
                         return;
                     }
-                    Write(response, 200, VerificationToken(tokenRequest.guid));
+                    Write(response, 200, IssueToken(tokenRequest.guid));
                 }
                 else if (request.HttpMethod == "GET" && path == new Uri(PackageUrl).AbsolutePath)
                 {
