@@ -5,16 +5,8 @@ namespace FirewallManager
     {
         public AuthorizeApp(string name, string processName, IpVersion ipVersion, Scope scope)
         {
-            Name = name;
-            ProcessName = processName;
-            IpVersion = ipVersion;
-            Scope = scope;
         }
 
-        public string Name { get; }
-        public string ProcessName { get; }
-        public IpVersion IpVersion { get; }
-        public Scope Scope { get; }
         public bool Enabled { get; set; }
     }
 }

@@ -2,6 +2,7 @@
 // EventName, each action is invoked.
 using System;
 using System.Collections.ObjectModel;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
@@ -24,7 +25,8 @@ namespace Microsoft.Xaml.Behaviors
             }
 
             var eventInfo = element.GetType().GetEvent(EventName);
-            eventInfo.AddEventHandler(element, Delegate.CreateDelegate(eventInfo.EventHandlerType, this, nameof(OnEvent)));
+            var onEvent = GetType().GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance);
+            eventInfo.AddEventHandler(element, Delegate.CreateDelegate(eventInfo.EventHandlerType, this, onEvent));
         }
 
         private void OnEvent(object sender, EventArgs e)

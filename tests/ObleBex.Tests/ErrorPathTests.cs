@@ -57,7 +57,7 @@ namespace ObleBex.Tests
         [Fact]
         public void A_failed_download_ends_on_finish()
         {
-            Registry.LocalMachine.CreateSubKey(@"Software\" + RegistryKeys.APP_KEY).SetValue(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
 
             _installer.Load<DownloadVM>(new DownloadData { Url = _machine.NewBackend.Url + "/packages/missing.zip", Version = 7, Group = "Stable" });
 

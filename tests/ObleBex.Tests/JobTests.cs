@@ -64,7 +64,7 @@ namespace ObleBex.Tests
             Assert.Equal(Path.Combine(installed, Paths.AppInstallationDirectoryName, Paths.PluginsFolder), Machine.Registered(RegistryKeys.PLUGINS_PATH));
             Assert.NotNull(Registry.ClassesRoot.OpenSubKey(@"jurojin\shell\open\command").GetValue(string.Empty));
 
-            Register(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
             _installer.Load<VerificationVM>();
             var (page, state) = _installer.Navigation.Next();
             Assert.Equal(ScreenKeys.DOWNLOAD_PAGE, page);
@@ -103,7 +103,7 @@ namespace ObleBex.Tests
         public void First_download_gets_the_package_and_the_plugins()
         {
             string folder = _machine.NewFolder();
-            Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
             _machine.PutInBucket("Plugins/a.dll", "plugin a");
             _machine.PutInBucket("Plugins/b.dll", "plugin b");
 
@@ -136,11 +136,11 @@ namespace ObleBex.Tests
             Assert.Equal(Machine.PublishedVersion, updates.Version);
             Assert.Equal("Plugins/a.dll", updates.OutdatedFolders.Single().OutdatedObjects.Single().Name);
 
-            Register(RegistryKeys.INSTALLED_VERSION_NUMBER, Machine.PublishedVersion);
+            Machine.Register(RegistryKeys.INSTALLED_VERSION_NUMBER, Machine.PublishedVersion);
             string plugins = Path.Combine(folder, Paths.AppInstallationDirectoryName, Paths.PluginsFolder);
             Directory.CreateDirectory(plugins);
             File.WriteAllText(Path.Combine(plugins, "a.dll"), "plugin a");
-            Register(RegistryKeys.PLUGINS_PATH, plugins);
+            Machine.Register(RegistryKeys.PLUGINS_PATH, plugins);
             _installer.Load<CheckingUpdatesVM>();
             (page, state) = _installer.Navigation.Next();
             Assert.Equal(ScreenKeys.LAUNCH_PAGE, page);
@@ -150,7 +150,7 @@ namespace ObleBex.Tests
         [Fact]
         public void Download_updates_gets_what_is_pending_else_launches()
         {
-            Register(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
             _machine.PutInBucket("Plugins/a.dll", "plugin a");
             var outdated = _installer.Service<IBucketStatusService>().GetS3FoldersWithUpdatesNeeded(Machine.PublishedGroup);
 
@@ -167,7 +167,7 @@ namespace ObleBex.Tests
         public void Install_extracts_copies_records_and_sets_up_the_launcher()
         {
             string folder = _machine.NewFolder();
-            Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
             string package = Path.Combine(_machine.NewFolder(), "app.zip");
             Machine.MakePackage(package, Paths.AppExeName, "core.dll", "ui.dll");
             string plugin = Path.Combine(_machine.NewFolder(), "a.dll");
@@ -219,7 +219,7 @@ namespace ObleBex.Tests
             string appFolder = Path.Combine(InstalledApp(Machine.PublishedVersion), Paths.AppInstallationDirectoryName);
             string config = _machine.NewFolder();
             File.WriteAllText(Path.Combine(config, "settings.json"), "{}");
-            Register(RegistryKeys.APP_LOCALDATA_PATH, config);
+            Machine.Register(RegistryKeys.APP_LOCALDATA_PATH, config);
             UninstallEntry(true);
             var screen = _installer.Screen<UninstallVM>();
             screen.DeleteConfigFiles = true;
@@ -248,16 +248,11 @@ namespace ObleBex.Tests
             File.WriteAllText(exe, "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/launched.txt\"\n");
             Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
             File.WriteAllText(Path.Combine(appFolder, "core.dll"), "core");
-            Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
-            Register(RegistryKeys.INSTALLED_VERSION_NUMBER, version);
-            Register(RegistryKeys.INSTALLED_VERSION_GROUP, Machine.PublishedGroup);
-            Register(RegistryKeys.AMOUNT_OF_FILES, 2);
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
+            Machine.Register(RegistryKeys.INSTALLED_VERSION_NUMBER, version);
+            Machine.Register(RegistryKeys.INSTALLED_VERSION_GROUP, Machine.PublishedGroup);
+            Machine.Register(RegistryKeys.AMOUNT_OF_FILES, 2);
             return folder;
-        }
-
-        private static void Register(string name, object value)
-        {
-            Registry.LocalMachine.CreateSubKey(@"Software\" + RegistryKeys.APP_KEY).SetValue(name, value);
         }
 
         private static RegistryKey UninstallEntry(bool create = false)

@@ -133,6 +133,11 @@ namespace ObleBex.Tests
             }
         }
 
+        public static void Register(string name, object value)
+        {
+            Registry.LocalMachine.CreateSubKey(@"Software\" + RegistryKeys.APP_KEY).SetValue(name, value);
+        }
+
         public static object Registered(string name)
         {
             return Registry.LocalMachine.OpenSubKey(@"Software\" + RegistryKeys.APP_KEY)?.GetValue(name);

@@ -34,19 +34,19 @@ namespace ObleBex.Tests
             string appFolder = Path.Combine(folder, Paths.AppInstallationDirectoryName);
             Directory.CreateDirectory(appFolder);
             File.WriteAllText(Path.Combine(appFolder, Paths.AppExeName), "app");
-            Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
-            Register(RegistryKeys.INSTALLED_VERSION_NUMBER, 7);
-            Register(RegistryKeys.INSTALLED_VERSION_GROUP, "Stable");
-            Register(RegistryKeys.AMOUNT_OF_FILES, 1);
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
+            Machine.Register(RegistryKeys.INSTALLED_VERSION_NUMBER, 7);
+            Machine.Register(RegistryKeys.INSTALLED_VERSION_GROUP, "Stable");
+            Machine.Register(RegistryKeys.AMOUNT_OF_FILES, 1);
 
             Assert.False(status.IsOutdated(7, "Stable"));
             Assert.True(status.IsOutdated(8, "Stable"));
             Assert.True(status.IsOutdated(7, "Beta"));
-            Register(RegistryKeys.AMOUNT_OF_FILES, 2);
+            Machine.Register(RegistryKeys.AMOUNT_OF_FILES, 2);
             Assert.True(status.IsOutdated(7, "Stable"));
             Registry.LocalMachine.OpenSubKey(@"Software\" + RegistryKeys.APP_KEY, true).DeleteValue(RegistryKeys.AMOUNT_OF_FILES);
             Assert.True(status.IsOutdated(7, "Stable"));
-            Register(RegistryKeys.AMOUNT_OF_FILES, 1);
+            Machine.Register(RegistryKeys.AMOUNT_OF_FILES, 1);
             Directory.Delete(appFolder, true);
             Assert.True(status.IsOutdated(7, "Stable"));
         }
@@ -63,11 +63,11 @@ namespace ObleBex.Tests
             File.WriteAllText(Path.Combine(plugins, "resized.dll"), "resized, longer");
             File.WriteAllText(Path.Combine(plugins, "newer.dll"), "newer");
             File.SetLastWriteTimeUtc(Path.Combine(plugins, "newer.dll"), DateTime.UtcNow.AddDays(-1));
-            Register(RegistryKeys.PLUGINS_PATH, plugins);
+            Machine.Register(RegistryKeys.PLUGINS_PATH, plugins);
 
             Assert.Equal(new[] { "Plugins/missing.dll", "Plugins/newer.dll", "Plugins/resized.dll" }, Outdated("Stable"));
 
-            Register(RegistryKeys.PLUGINS_PATH, Path.Combine(plugins, "gone"));
+            Machine.Register(RegistryKeys.PLUGINS_PATH, Path.Combine(plugins, "gone"));
             Assert.Equal(4, Outdated("Stable").Count);
         }
 
@@ -129,7 +129,7 @@ namespace ObleBex.Tests
             var installer = _installer.Service<IInstallerService>();
             string config = _machine.NewFolder();
             File.WriteAllText(Path.Combine(config, "settings.json"), "{}");
-            Register(RegistryKeys.APP_LOCALDATA_PATH, config);
+            Machine.Register(RegistryKeys.APP_LOCALDATA_PATH, config);
             string app = _machine.NewFolder();
             File.WriteAllText(Path.Combine(app, Paths.AppExeName), "app");
 
@@ -153,11 +153,6 @@ namespace ObleBex.Tests
             _installer.Service<IInstallerService>().Install(new List<InstallInfo> { new InstallInfo { SourceFilePath = package, TargetDir = target, IsExtraction = true, IsSoftwareVersion = true } }, null, finished.SetResult);
             Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(60)));
             return finished.Task.Result;
-        }
-
-        private static void Register(string name, object value)
-        {
-            Registry.LocalMachine.CreateSubKey(@"Software\" + RegistryKeys.APP_KEY).SetValue(name, value);
         }
     }
 }

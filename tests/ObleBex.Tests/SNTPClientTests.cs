@@ -28,7 +28,7 @@ namespace ObleBex.Tests
         {
             using (var timeServer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
-                var request = Answer(timeServer, 0x1B);
+                _ = Answer(timeServer, 0x1B);
 
                 await Assert.ThrowsAsync<TimeoutException>(() => new SNTPClient(Host(timeServer)).Connect(false));
             }
