@@ -185,7 +185,7 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey TLSclientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
+                using RegistryKey TLSclientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
 
                 object TLSnowClientKey = null;
 
@@ -198,7 +198,7 @@ namespace ObleBex.Service
                 {
                     RegistryModifier modifier = new RegistryModifier();
 
-                    modifier.Set("1", new RegistryModel($"{TLSclientKey}", true), RegistryValueKind.String);
+                    modifier.Set(1, new RegistryModel($"{TLSclientKey}", true), RegistryValueKind.DWord);
 
                     return true;
                 }
@@ -217,7 +217,7 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey tlsClientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
+                using RegistryKey tlsClientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
 
                 object tlsNowClientKey = null;
 
@@ -244,7 +244,7 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey localKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+                using RegistryKey localKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
 
                 if (localKey == null)
                 {

@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using ObleBex.Global;
+using ObleBex.Properties;
 using ObleBex.Screens.Download;
 using ObleBex.Screens.DownloadUpdates;
 using ObleBex.Screens.Installation;
@@ -28,10 +29,13 @@ namespace ObleBex.Tests
         public void Verification_ends_when_both_servers_are_down_or_windows_is_older()
         {
             _machine.StopBackends();
+            // TLS 1.2 switched off: the installer switches it on, in the form it then reads back
+            Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client").SetValue("Enabled", 0);
             try
             {
                 _installer.Load<VerificationVM>();
                 AssertEndsOn(ScreenKeys.FINISH_PAGE, "Could not connect");
+                Assert.DoesNotContain(_installer.Platform.Messages, m => m.StartsWith("Enable TLS 1.2"));
             }
             finally
             {
@@ -62,6 +66,24 @@ namespace ObleBex.Tests
             _installer.Load<DownloadVM>(new DownloadData { Url = _machine.NewBackend.Url + "/packages/missing.zip", Version = 7, Group = "Stable" });
 
             AssertEndsOn(ScreenKeys.FINISH_PAGE, "Download Failed");
+        }
+
+        [Fact]
+        public void A_download_that_cannot_reach_the_bucket_ends_on_finish()
+        {
+            Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, _machine.NewFolder());
+            object s3Url = Settings.Default["S3ServiceURL"];
+            Settings.Default["S3ServiceURL"] = "http://127.0.0.1:1";
+            try
+            {
+                _installer.Load<DownloadVM>(new DownloadData { Url = _machine.NewBackend.PackageUrl, Version = 7, Group = "Stable" });
+
+                AssertEndsOn(ScreenKeys.FINISH_PAGE, "Error downloading updates");
+            }
+            finally
+            {
+                Settings.Default["S3ServiceURL"] = s3Url;
+            }
         }
 
         [Fact]

@@ -106,6 +106,8 @@ namespace ObleBex.Tests
             Machine.Register(RegistryKeys.INSTALLATION_FILE_PATH, folder);
             _machine.PutInBucket("Plugins/a.dll", "plugin a");
             _machine.PutInBucket("Plugins/b.dll", "plugin b");
+            // A status check before, on the same shared service, adds no folder to the download
+            _installer.Service<IBucketStatusService>().GetS3FoldersWithUpdatesNeeded(Machine.PublishedGroup);
 
             _installer.Load<DownloadVM>(new DownloadData { Url = _machine.NewBackend.PackageUrl, Version = Machine.PublishedVersion, Group = Machine.PublishedGroup });
 

@@ -143,7 +143,7 @@ namespace ObleBex.Tests
 
         private List<string> Outdated(string group)
         {
-            return new Installer().Service<IBucketStatusService>().GetS3FoldersWithUpdatesNeeded(group)
+            return _installer.Service<IBucketStatusService>().GetS3FoldersWithUpdatesNeeded(group)
                 .SelectMany(f => f.OutdatedObjects).Select(o => o.Name).OrderBy(n => n).ToList();
         }
 

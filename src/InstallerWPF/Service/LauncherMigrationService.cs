@@ -67,7 +67,7 @@ namespace ObleBex.Service
             {
                 string launcherFolderpath = _installStatus.AppLauncherLocation();
                 string exePath = Path.Combine(launcherFolderpath, Paths.AppLauncherExeName);
-                var registryKey = _specifics.GetUninstallRegistryKey();
+                using var registryKey = _specifics.GetUninstallRegistryKey();
                 if (registryKey != null)
                 {
                     object exeLocation = registryKey.GetValue("DisplayIcon");
@@ -111,7 +111,14 @@ namespace ObleBex.Service
             {
                 foreach (var process in System.Diagnostics.Process.GetProcessesByName("Launcher"))
                 {
-                    process.Kill();
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch
+                    {
+                        // exited already or not ours to kill... the retry below tells
+                    }
                 }
 
                 System.Threading.Thread.Sleep(500);

@@ -25,6 +25,7 @@ namespace ObleBex.Service
         private readonly IWindowsPlatformService _windowsPlatformService;
         private readonly Downloader _downloader;
         private static System.Net.Http.HttpClient _client;
+        private IDisposable _progressSubscription;
 
         public ApiDataService(IWindowsPlatformService windowsPlatformService)
         {
@@ -224,7 +225,8 @@ namespace ObleBex.Service
 
         private void HookDownloadProgress(Action<int, string> onProgress)
         {
-            _downloader.WhenProgressChange.Subscribe(Observer.Create<DownloadProgress>(progress =>
+            _progressSubscription?.Dispose();
+            _progressSubscription = _downloader.WhenProgressChange.Subscribe(Observer.Create<DownloadProgress>(progress =>
             {
                 if (progress.Progress > 0)
                     onProgress?.Invoke(Convert.ToInt32(progress.Progress), progress.Filename);

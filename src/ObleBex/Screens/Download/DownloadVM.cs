@@ -31,14 +31,14 @@ namespace ObleBex.Screens.Download
             _bucketStatus = bucketStaus;
         }
 
-        public ICommand ViewLoaded => new RelayCommand(() =>
+        public ICommand ViewLoaded => new RelayCommand(async () =>
         {
             try
             {
                 var data = _stateDataService.GetStateData();
                 if (data is DownloadData downloadData)
                 {
-                    Task.Run(() =>
+                    await Task.Run(() =>
                     {
                         _apiDataService.Download(new DownloadUpdatesData
                         {

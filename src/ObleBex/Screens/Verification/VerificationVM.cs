@@ -126,6 +126,7 @@ namespace ObleBex.Screens.Verification
             catch (Exception ex) {
                 _windowsPlatformService.ShowMessage("Error verifying Dalnolin version\nError Message: " + ex.Message + "\n" + ex.StackTrace, "Error");
                 Logger.Error("VeryficationVM error", ex);
+                _frameNavigationService.NavigateTo(ScreenKeys.FINISH_PAGE);
             }
         });
     }

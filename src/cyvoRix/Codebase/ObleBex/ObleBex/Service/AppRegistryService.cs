@@ -21,8 +21,8 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey myKey =  Registry.LocalMachine.OpenSubKey("Software", true)
-                                .CreateSubKey(RegistryKeys.APP_KEY, true);
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", true);
+                using RegistryKey myKey = software.CreateSubKey(RegistryKeys.APP_KEY, true);
                 myKey.SetValue(name, value);
                 return true;
             }
@@ -37,8 +37,8 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey myKey =  Registry.LocalMachine.OpenSubKey("Software", true)
-                .CreateSubKey(RegistryKeys.APP_KEY, true);
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", true);
+                using RegistryKey myKey = software.CreateSubKey(RegistryKeys.APP_KEY, true);
                 return myKey.GetValue(name);
             }
             catch (Exception e)
@@ -68,11 +68,10 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey("jurojin", true);
+                using RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey("jurojin", true);
                 regKey.SetValue("URL Protocol", string.Empty);
-                RegistryKey regKeyCommand = regKey.CreateSubKey("shell\\open\\command");
-                string installationFolder = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software", true)
-                                .CreateSubKey(RegistryKeys.APP_KEY, true).GetValue("InstallationFilePath").ToString();
+                using RegistryKey regKeyCommand = regKey.CreateSubKey("shell\\open\\command");
+                string installationFolder = LocalRegistry("InstallationFilePath").ToString();
                 regKeyCommand.SetValue(string.Empty, Path.Combine(installationFolder, "Jurojin")+"\\JurojinCommand.exe %1");
                 return true;
             }
@@ -106,9 +105,9 @@ namespace ObleBex.Service
         {
             try
             {
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software");
-                regKey = regKey.OpenSubKey("Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
-                regKey = regKey.CreateSubKey(RegistryKeys.APP_KEY, true);
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software");
+                using RegistryKey uninstall = software.OpenSubKey("Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
+                using RegistryKey regKey = uninstall.CreateSubKey(RegistryKeys.APP_KEY, true);
                 regKey.SetValue("DisplayName", "Jurojin");
                 regKey.SetValue(RegistryKeys.UNINSTALL_PARAM_KEY_NAME, "\""+launcherPath +"\\"+ Paths.AppLauncherExeName+"\" "+RegistryKeys.UNINSTALL_PARAM);
                 regKey.SetValue("DisplayIcon", launcherPath +"\\"+ Paths.AppLauncherExeName);

@@ -45,6 +45,7 @@ namespace ObleBex.Service
         {
             InitializeS3IfNeeded();
             List<S3OutdatedFolder> outdatedFolders = new List<S3OutdatedFolder>();
+            PublishedS3Folders.Clear();
             if (!string.IsNullOrEmpty(userGroup))
             {
                 if (userGroup == "Stable")
@@ -88,6 +89,7 @@ namespace ObleBex.Service
              try
             {
                 var outdatedS3Folders = new List<S3OutdatedFolder>();
+               PublishedS3Folders.Clear();
                PublishedS3Folders.Add(new PluginsS3Folder());
                PublishedS3Folders.ForEach(bucket =>
                 {
