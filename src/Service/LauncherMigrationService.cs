@@ -5,8 +5,6 @@ using S3Repository.Model;
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime;
-using System.Runtime.CompilerServices;
 
 namespace ObleBex.Service
 {
@@ -17,7 +15,6 @@ namespace ObleBex.Service
         private readonly IInstallationStatusService _installStatus;
         private readonly IBucketStatusService _bucketStatus;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public LauncherMigrationService(IWindowsPlatformService windowsPlatformService, IAppRegistryService specifics, IInstallationStatusService installStatus,
          IBucketStatusService bucketStatusService)
         {
@@ -27,7 +24,6 @@ namespace ObleBex.Service
             _windowsPlatformService = windowsPlatformService;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddMissingResourcesFromLauncher()
         {
             if (!RegistryKeys.ExistsAndHasValue(_specifics.GetUninstallRegValue()))
@@ -52,7 +48,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddUninstallRegistries()
         {
             string launcherFolderpath = _installStatus.AppLauncherLocation();
@@ -60,7 +55,6 @@ namespace ObleBex.Service
             _specifics.AddUninstallRegistry(launcherFolderpath);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void MigrateLauncherIcon()
         {
             try
@@ -90,7 +84,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReplaceLauncher()
         {
             try
@@ -140,7 +133,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void DeleteAndReplaceWithNewLauncher(string launcherFolderpath, string exeName)
         {
             string exePath = Path.Combine(launcherFolderpath, Paths.AppLauncherExeName);

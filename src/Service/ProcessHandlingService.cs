@@ -5,8 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime;
-using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace ObleBex.Service
@@ -15,26 +13,22 @@ namespace ObleBex.Service
     {
         private readonly IInstallationStatusService _installationStatus;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public ProcessHandlingService(IInstallationStatusService installationStatus)
         {
             _installationStatus = installationStatus;
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ExitApp()
         {
             Application.Current.Shutdown();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void LaunchProgram(string path, string arguments)
         {
             Process.Start(path, arguments);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsExeRunning(string processName, string exePathSegment)
         {
             Process.GetProcessesByName(processName);
@@ -42,7 +36,6 @@ namespace ObleBex.Service
             return Process.GetProcessesByName(processName).FirstOrDefault(p => p.MainModule.FileName.StartsWith(exePathSegment)) != null;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsExeRunningMoreThanOneInstances(string processName)
         {
             int count = Process.GetProcessesByName(processName).Count();
@@ -54,7 +47,6 @@ namespace ObleBex.Service
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void LaunchApp(string arguments)
         {
             var target = _installationStatus.AppRootFolderLocation();
@@ -64,7 +56,6 @@ namespace ObleBex.Service
             LaunchProgram(Path.Combine(target, appToCheckFor), arguments);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsAppRunning()
         {
             var target = _installationStatus.AppRootFolderLocation();
@@ -74,7 +65,6 @@ namespace ObleBex.Service
             return IsExeRunning(Path.GetFileNameWithoutExtension(exeName), target);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CopyCurrentExecutingAssembly(string targetPath)
         {
             string exeName = GetExecutingAssemblyName();
@@ -83,7 +73,6 @@ namespace ObleBex.Service
             File.Copy(Assembly.GetExecutingAssembly().Location, sourcePath, true);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetExecutingAssemblyName()
         {
             return Assembly.GetExecutingAssembly().GetName().Name + ".exe";

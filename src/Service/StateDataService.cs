@@ -1,6 +1,4 @@
 using ObleBex.Service.Contract;
-using System.Runtime;
-using System.Runtime.CompilerServices;
 
 namespace ObleBex.Service
 {
@@ -8,13 +6,11 @@ namespace ObleBex.Service
     {
         private object _stateData;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetStateData(object stateData)
         {
             _stateData = stateData;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object GetStateData()
         {
             return _stateData;

@@ -12,14 +12,11 @@ using Drawing = System.Drawing;
 using System.Linq;
 using FirewallManager;
 using Dalnolin.Log;
-using System.Runtime.CompilerServices;
-using System.Runtime;
 
 namespace ObleBex.Service
 {
     public class WindowsPlatformService : Contract.IWindowsPlatformService
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsNewFolder(string path)
         {
             var date = Directory.GetCreationTime(path);
@@ -27,7 +24,6 @@ namespace ObleBex.Service
             return (date.Date == DateTime.Now.Date);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RenameFile(string sourceLocation, string sourceName, string targetName, bool overwrite = true)
         {
             string currentPath = Path.Combine(sourceLocation, sourceName);
@@ -41,7 +37,6 @@ namespace ObleBex.Service
             File.Move(currentPath, target);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreateDirectory(string path)
         {
             try
@@ -54,7 +49,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SoftRemoveAll(string path)
         {
             DirectoryInfo dir = new DirectoryInfo(path);
@@ -82,7 +76,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveFile(string path, bool ignoreError = false)
         {
             try
@@ -98,7 +91,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveDirectory(string path, bool ignoreError = false)
         {
             try
@@ -114,7 +106,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string BrowseForDirectory()
         {
             string targetpath = null;
@@ -132,13 +123,11 @@ namespace ObleBex.Service
             return targetpath;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShowMessage(string message, string caption)
         {
             MessageBox.Show(message, caption);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShowCustomMessage(string title, string body, EmojiType emoji, bool closeEbaled = true, double width = 420, double height = 326)
         {
             var dialog = new GenericInfoDialog();
@@ -156,7 +145,6 @@ namespace ObleBex.Service
             dialog.ShowDialog();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string[] GetCommandLineArguments()
         {
             string[] argz = Environment.GetCommandLineArgs();
@@ -164,7 +152,6 @@ namespace ObleBex.Service
             return argz;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetDesktopLocation()
         {
             string desktopfolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -172,7 +159,6 @@ namespace ObleBex.Service
             return desktopfolder;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetProgramsDirectoryLocation()
         {
             string startMenuFolder = Environment.GetFolderPath(Environment.SpecialFolder.Programs);
@@ -180,7 +166,6 @@ namespace ObleBex.Service
             return startMenuFolder;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetTLS()
         {
             try
@@ -212,7 +197,6 @@ namespace ObleBex.Service
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetTLS()
         {
             try
@@ -239,7 +223,6 @@ namespace ObleBex.Service
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Contract.WindowsVersion GetWindowsVersion()
         {
             try
@@ -259,7 +242,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private Contract.WindowsVersion ParseWinVersion(object registryValue)
         {
             if (registryValue == null)
@@ -297,7 +279,6 @@ namespace ObleBex.Service
             return Contract.WindowsVersion.Unknown;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddFirewallRules()
         {
             try
@@ -315,7 +296,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void CreateRules(FirewallCom firewallManager, string processName, string ruleName)
         {
             AuthorizeApp allowExe = new AuthorizeApp(ruleName, processName, IpVersion.Any, Scope.All)
@@ -345,7 +325,6 @@ namespace ObleBex.Service
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetCurrentExePath(out string processName, out string ruleName)
         {
             processName = Process.GetCurrentProcess().MainModule.FileName;

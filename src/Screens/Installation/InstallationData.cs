@@ -1,47 +1,13 @@
 using ObleBex.Screens.DownloadUpdates;
 using System;
-using System.Runtime.CompilerServices;
 
 namespace ObleBex.Screens.Installation
 {
 	public class InstallationData
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public InstallationData()
-		{
-		}
-
-		public DownloadResult DownloadResult
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set;
-		}
-
-		public string DownloadFileName
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set;
-		}
-
-		public int Version
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set;
-		}
-
-
-		public string Group
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set;
-		}
+		public DownloadResult DownloadResult { get; set; }
+		public string DownloadFileName { get; set; }
+		public int Version { get; set; }
+		public string Group { get; set; }
 	}
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 using System.Windows.Controls.Primitives;
 
 namespace ObleBex.Screens.Installation
@@ -10,7 +9,6 @@ namespace ObleBex.Screens.Installation
 	/// </summary>
 	public partial class InstallationPage : Page
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public InstallationPage()
 		{
 			InitializeComponent();

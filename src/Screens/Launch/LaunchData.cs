@@ -1,28 +1,8 @@
-using System.Runtime.CompilerServices;
-
 namespace ObleBex.Screens.Launch
 {
 	public class LaunchData
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public LaunchData()
-		{
-		}
-
-		public string AppVerificationToken
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set;
-		}
-
-		public string AppExePath
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set;
-		}
+		public string AppVerificationToken { get; set; }
+		public string AppExePath { get; set; }
 	}
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 
 namespace ObleBex.Screens.Launch
 {
@@ -9,7 +8,6 @@ namespace ObleBex.Screens.Launch
 	/// </summary>
 	public partial class LaunchPage : Page
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LaunchPage()
 		{
 			InitializeComponent();

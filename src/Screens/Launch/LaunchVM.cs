@@ -1,7 +1,6 @@
 using ObleBex.Base;
 using ObleBex.Service.Contract;
 using System;
-using System.Runtime.CompilerServices;
 using ObleBex.Http;
 using ObleBex.Global;
 using System.Windows.Input;
@@ -15,7 +14,6 @@ namespace ObleBex.Screens.Launch
 	{
 		private readonly IApiDataService _apiDataService;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LaunchVM(
 			IFrameNavigationService frameNavigationService,
 			IStateDataService stateDataService,
@@ -30,11 +28,9 @@ namespace ObleBex.Screens.Launch
 
 		public ICommand ViewLoaded
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return new RelayCommand(OnViewLoaded); }
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private async void OnViewLoaded()
 		{
 			if (_stateDataService.GetStateData() is LaunchData)

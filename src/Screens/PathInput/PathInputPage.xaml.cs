@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ObleBex.Base;
-using System.Runtime.CompilerServices;
 using ObleBex.Service.Contract;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel.Design;
@@ -17,7 +16,6 @@ namespace ObleBex.Screens.PathInput
 	/// </summary>
 	public partial class PathInputPage : Page
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public PathInputPage()
 		{
 			InitializeComponent();

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using ObleBex.Base;
 using ObleBex.Service.Contract;
 using ObleBex.Screens.Preparation;
-using System.Runtime.CompilerServices;
 using System.Net.NetworkInformation;
 using GalaSoft.MvvmLight;
 using CommonServiceLocator;
@@ -17,7 +16,6 @@ namespace ObleBex.Screens.PathInput
 	{
 		private string _inputPath;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public PathInputVM(
 			IFrameNavigationService frameNavigationService, 
 			IWindowsPlatformService windowsPlatformService, 
@@ -32,21 +30,17 @@ namespace ObleBex.Screens.PathInput
 
 		public ICommand BrowseCommand
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return new RelayCommand(BrowseDirectory); }
 		}
 
 		public ICommand InstallCommand
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return new RelayCommand(OnInstall); }
 		}
 
 		public string InputPath
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return _inputPath; }
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				_inputPath = value;
@@ -54,7 +48,6 @@ namespace ObleBex.Screens.PathInput
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BrowseDirectory()
 		{
 			string folder = _windowsPlatformService.BrowseForDirectory();
@@ -64,7 +57,6 @@ namespace ObleBex.Screens.PathInput
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnInstall()
 		{
 			_stateDataService.SetStateData(new PreparationData()
