@@ -18,7 +18,7 @@ namespace ObleBex.Service
         #region fields
 
         private IS3PlatformService _S3Objects;
-        private IAppRegistryService _appSpecifics;
+        private IAppRegistryService _appRegistryService;
         private readonly IInstallationStatusService _installStatus;
         readonly private List<S3Folder> _bucketList;
         
@@ -27,9 +27,9 @@ namespace ObleBex.Service
 
         #region constructor
 
-        public BucketStatusService(IAppRegistryService appSpecifics, IInstallationStatusService installStatus)
+        public BucketStatusService(IAppRegistryService appRegistryService, IInstallationStatusService installStatus)
         {
-            _appSpecifics = appSpecifics;
+            _appRegistryService = appRegistryService;
             _installStatus = installStatus;
             InitializeS3IfNeeded();
             _bucketList = new List<S3Folder>();
@@ -186,12 +186,12 @@ namespace ObleBex.Service
         public void AddRegistryEntryIfNeeded(S3Folder bucket)
         {
             string fileLocation = Path.Combine(_installStatus.AppRootFolderLocation(), bucket.StorageFolderName);
-            if (_appSpecifics.LocalRegistry(bucket.RegistryKeyName) == null)
-                _appSpecifics.AddLocalRegistry(bucket.RegistryKeyName, fileLocation);
+            if (_appRegistryService.LocalRegistry(bucket.RegistryKeyName) == null)
+                _appRegistryService.AddLocalRegistry(bucket.RegistryKeyName, fileLocation);
         }
         private bool RegistryPathExists(S3Folder bucket, out string path)
         {
-            object localFileFolderPath = _appSpecifics.LocalRegistry(bucket.RegistryKeyName);
+            object localFileFolderPath = _appRegistryService.LocalRegistry(bucket.RegistryKeyName);
             path = "";
             if (localFileFolderPath == null)
             {

@@ -9,11 +9,11 @@ namespace ObleBex.Service
 {
     public class InstallationStatusService : IInstallationStatusService
     {
-        readonly IAppRegistryService _appSpecifics;
+        readonly IAppRegistryService _appRegistryService;
 
-        public InstallationStatusService(IAppRegistryService appSpecifics)
+        public InstallationStatusService(IAppRegistryService appRegistryService)
         {
-            _appSpecifics = appSpecifics;
+            _appRegistryService = appRegistryService;
         }
 
         public bool HasAppEverBeenInstalled()
@@ -24,14 +24,14 @@ namespace ObleBex.Service
 
         public string GetInstallLocationRegValue()
         {
-            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH);
+            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH);
             return getRegValue?.ToString();
         }
 
         public int GetAmountOfFiles()
         {
             var numAmountOfFiles = 0;
-            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.AMOUNT_OF_FILES);
+            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.AMOUNT_OF_FILES);
             if (getRegValue != null)
             {
                 numAmountOfFiles = Convert.ToInt32(getRegValue);
@@ -42,7 +42,7 @@ namespace ObleBex.Service
 
         public string GetAppLocalDataRegValue()
         {
-            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH);
+            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH);
             return getRegValue?.ToString();
         }
 
@@ -76,7 +76,7 @@ namespace ObleBex.Service
 
         public int? AppInstalledVersion()
         {
-            var getRegValue = _appSpecifics.LocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER);
+            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER);
             if (getRegValue != null && int.TryParse(getRegValue.ToString(), out int numAppInstalledVersion))
             {
                 return numAppInstalledVersion;
@@ -86,7 +86,7 @@ namespace ObleBex.Service
 
         public string AppInstalledGroup()
         {
-            return _appSpecifics.LocalRegistry(RegistryKeys.INSTALLED_VERSION_GROUP)?.ToString();
+            return _appRegistryService.LocalRegistry(RegistryKeys.INSTALLED_VERSION_GROUP)?.ToString();
         }
 
         public bool IsOutdated(int version, string group)

@@ -17,20 +17,20 @@ namespace ObleBex.Service
         private readonly IInstallationStatusService _installStatus;
         private readonly IProcessHandlingService _processHandlingService;
         private readonly IDesktopShortcutService _desktopShortcutService;
-        private readonly IAppRegistryService _appSpecifics;
+        private readonly IAppRegistryService _appRegistryService;
 
         public InstallerService(
             IWindowsPlatformService windowsPlatformService,
             IInstallationStatusService installStatus,
             IProcessHandlingService processHandlingService,
             IDesktopShortcutService desktopShortcutService,
-            IAppRegistryService appSpecifics)
+            IAppRegistryService appRegistryService)
         {
             _windowsPlatformService = windowsPlatformService;
             _installStatus = installStatus;
             _processHandlingService = processHandlingService;
             _desktopShortcutService = desktopShortcutService;
-            _appSpecifics = appSpecifics;
+            _appRegistryService = appRegistryService;
         }
 
         public async void Install(List<InstallInfo> installInfo, Action<int> onProgress, Action<InstallResult> onFinish)
@@ -199,7 +199,7 @@ namespace ObleBex.Service
 
                 System.Threading.Thread.Sleep(1000); // Wait one second
                 CheckExtractionIsNotMissingFiles(install, amountOfFiles);
-                _appSpecifics.AddLocalRegistry(RegistryKeys.AMOUNT_OF_FILES, amountOfFiles);
+                _appRegistryService.AddLocalRegistry(RegistryKeys.AMOUNT_OF_FILES, amountOfFiles);
             }
         }
 

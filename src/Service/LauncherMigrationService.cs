@@ -11,14 +11,14 @@ namespace ObleBex.Service
     public class LauncherMigrationService : ILauncherMigrationService
     {
         private readonly IWindowsPlatformService _windowsPlatformService;
-        private readonly IAppRegistryService _specifics;
+        private readonly IAppRegistryService _appRegistryService;
         private readonly IInstallationStatusService _installStatus;
         private readonly IBucketStatusService _bucketStatus;
 
-        public LauncherMigrationService(IWindowsPlatformService windowsPlatformService, IAppRegistryService specifics, IInstallationStatusService installStatus,
+        public LauncherMigrationService(IWindowsPlatformService windowsPlatformService, IAppRegistryService appRegistryService, IInstallationStatusService installStatus,
          IBucketStatusService bucketStatusService)
         {
-            _specifics = specifics;
+            _appRegistryService = appRegistryService;
             _installStatus = installStatus;
             _bucketStatus = bucketStatusService;
             _windowsPlatformService = windowsPlatformService;
@@ -26,7 +26,7 @@ namespace ObleBex.Service
 
         public void AddMissingResourcesFromLauncher()
         {
-            if (!RegistryKeys.ExistsAndHasValue(_specifics.GetUninstallRegValue()))
+            if (!RegistryKeys.ExistsAndHasValue(_appRegistryService.GetUninstallRegValue()))
             {
                 AddUninstallRegistries();
             }
@@ -35,16 +35,16 @@ namespace ObleBex.Service
 
             _bucketStatus.AddRegistryEntryIfNeeded(new PluginsS3Folder());
 
-            if (!RegistryKeys.ExistsAndHasValue(_specifics.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH)))
+            if (!RegistryKeys.ExistsAndHasValue(_appRegistryService.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH)))
             {
                 var path = _installStatus.AppPreferredLocalDataFolderLocation();
 
-                _specifics.AddLocalRegistry(RegistryKeys.APP_LOCALDATA_PATH, path);
+                _appRegistryService.AddLocalRegistry(RegistryKeys.APP_LOCALDATA_PATH, path);
             }
 
-            if (!RegistryKeys.ExistsAndHasValue(_specifics.HasURLProtocol()))
+            if (!RegistryKeys.ExistsAndHasValue(_appRegistryService.HasURLProtocol()))
             {
-                _specifics.AddUrlProtocol();
+                _appRegistryService.AddUrlProtocol();
             }
         }
 
@@ -52,7 +52,7 @@ namespace ObleBex.Service
         {
             string launcherFolderpath = _installStatus.AppLauncherLocation();
 
-            _specifics.AddUninstallRegistry(launcherFolderpath);
+            _appRegistryService.AddUninstallRegistry(launcherFolderpath);
         }
 
         public void MigrateLauncherIcon()
@@ -61,14 +61,14 @@ namespace ObleBex.Service
             {
                 string launcherFolderpath = _installStatus.AppLauncherLocation();
                 string exePath = Path.Combine(launcherFolderpath, Paths.AppLauncherExeName);
-                using var registryKey = _specifics.GetUninstallRegistryKey();
+                using var registryKey = _appRegistryService.GetUninstallRegistryKey();
                 if (registryKey != null)
                 {
                     object exeLocation = registryKey.GetValue("DisplayIcon");
 
                     if (RegistryKeys.ExistsAndHasValue(exeLocation) && exeLocation.ToString() != exePath)
                     {
-                        _specifics.AddUninstallRegistry(launcherFolderpath);
+                        _appRegistryService.AddUninstallRegistry(launcherFolderpath);
                     }
                 }
 

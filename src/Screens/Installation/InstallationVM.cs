@@ -20,16 +20,16 @@ namespace ObleBex.Screens.Installation
         readonly IInstallerService _installerService;
         readonly IDesktopShortcutService _shortcutService;
         readonly IInstallationStatusService _installStatus;
-        readonly IAppRegistryService _appSpecifics;
+        readonly IAppRegistryService _appRegistryService;
         readonly ILauncherMigrationService _migrationService;
         int _installationPercentage;
 
-        public InstallationVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IWindowsPlatformService windowsPlatformService, IInstallerService installerService, IAppRegistryService appSpecifics, IDesktopShortcutService shortcutService, IInstallationStatusService installStatus, IProcessHandlingService processHandlingService, ILauncherMigrationService migrationService) : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
+        public InstallationVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IWindowsPlatformService windowsPlatformService, IInstallerService installerService, IAppRegistryService appRegistryService, IDesktopShortcutService shortcutService, IInstallationStatusService installStatus, IProcessHandlingService processHandlingService, ILauncherMigrationService migrationService) : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
         {
             _installerService = installerService;
             _shortcutService = shortcutService;
             _installStatus = installStatus;
-            _appSpecifics = appSpecifics;
+            _appRegistryService = appRegistryService;
             _migrationService = migrationService;
         }
 
@@ -133,8 +133,8 @@ namespace ObleBex.Screens.Installation
                 });
 
                 //if uninstaller registry doesnt exist, we create it
-                if(!RegistryKeys.ExistsAndHasValue(_appSpecifics.GetUninstallRegValue()))
-                    _appSpecifics.AddUninstallRegistry(_installStatus.AppLauncherLocation());
+                if(!RegistryKeys.ExistsAndHasValue(_appRegistryService.GetUninstallRegValue()))
+                    _appRegistryService.AddUninstallRegistry(_installStatus.AppLauncherLocation());
 
                 string appLocation = _installStatus.AppLauncherLocation();
 
@@ -155,8 +155,8 @@ namespace ObleBex.Screens.Installation
 
         void UpdateVersionAndGroup(InstallationData installationData)
         {
-            _appSpecifics.AddLocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER, installationData.Version);
-            _appSpecifics.AddLocalRegistry(RegistryKeys.INSTALLED_VERSION_GROUP, installationData.Group);
+            _appRegistryService.AddLocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER, installationData.Version);
+            _appRegistryService.AddLocalRegistry(RegistryKeys.INSTALLED_VERSION_GROUP, installationData.Group);
         }
 
         public int InstallationPercentage {

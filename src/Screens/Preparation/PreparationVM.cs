@@ -14,12 +14,12 @@ namespace ObleBex.Screens.Preparation
 {
     public class PreparationVM : VMBase
     {
-        private readonly IAppRegistryService _appSpecifics;
+        private readonly IAppRegistryService _appRegistryService;
         private readonly IInstallationStatusService _installStatus;
 
-        public PreparationVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IWindowsPlatformService windowsPlatformService, IAppRegistryService appSpecifics, IProcessHandlingService processHandlingService, IInstallationStatusService installStatus) : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
+        public PreparationVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IWindowsPlatformService windowsPlatformService, IAppRegistryService appRegistryService, IProcessHandlingService processHandlingService, IInstallationStatusService installStatus) : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
         {
-            _appSpecifics = appSpecifics;
+            _appRegistryService = appRegistryService;
             _installStatus = installStatus;
         }
 
@@ -51,8 +51,8 @@ namespace ObleBex.Screens.Preparation
 
         private void CreateRegistries(string installationPath, string localDataPath)
         {
-            _appSpecifics.AddLocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH, installationPath);
-            _appSpecifics.AddLocalRegistry(RegistryKeys.APP_LOCALDATA_PATH, localDataPath);
+            _appRegistryService.AddLocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH, installationPath);
+            _appRegistryService.AddLocalRegistry(RegistryKeys.APP_LOCALDATA_PATH, localDataPath);
 
             // do not add appversion registry till installation is complete. 
         }

@@ -18,19 +18,19 @@ namespace ObleBex.Screens.Uninstall
     public class UninstallVM : VMBase
     {
         private readonly IInstallationStatusService _installStatus;
-        private readonly IAppRegistryService _appSpecifics;
+        private readonly IAppRegistryService _appRegistryService;
         private readonly IInstallerService _installerService;
 
         private UninstallState _state;
 
         private bool _deleteConfigFiles;
 
-        public UninstallVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IWindowsPlatformService windowsPlatformService, IAppRegistryService appSpecifics, IInstallationStatusService installStatus,
+        public UninstallVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IWindowsPlatformService windowsPlatformService, IAppRegistryService appRegistryService, IInstallationStatusService installStatus,
             IInstallerService installerService, IProcessHandlingService processHandlingService) : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
         {
             _installStatus = installStatus;
             _installerService = installerService;
-            _appSpecifics = appSpecifics;
+            _appRegistryService = appRegistryService;
             IsCloseEnabled = true;
         }
 
@@ -41,7 +41,7 @@ namespace ObleBex.Screens.Uninstall
             string folderToBeDeleted = _installStatus.AppRootFolderLocation();
             _installerService.Uninstall(folderToBeDeleted, DeleteConfigFiles);
 
-            _appSpecifics.ClearAppRegistries();
+            _appRegistryService.ClearAppRegistries();
 
             
             await Task.Delay(2000);
