@@ -128,7 +128,7 @@ namespace ObleBex.Service
             MessageBox.Show(message, caption);
         }
 
-        public void ShowCustomMessage(string title, string body, EmojiType emoji, bool closeEbaled = true, double width = 420, double height = 326)
+        public void ShowCustomMessage(string title, string body, EmojiType emoji, bool closeEnabled = true, double width = 420, double height = 326)
         {
             var dialog = new GenericInfoDialog();
 
@@ -140,7 +140,7 @@ namespace ObleBex.Service
             dialog.Title = title;
             dialog.Body = body;
 
-            dialog.IsCloseEnabled = closeEbaled;
+            dialog.IsCloseEnabled = closeEnabled;
 
             dialog.ShowDialog();
         }

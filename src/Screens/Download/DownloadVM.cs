@@ -23,12 +23,12 @@ namespace ObleBex.Screens.Download
         private string _downloadingFilename;
 
         public DownloadVM(IFrameNavigationService frameNavigationService, IStateDataService stateDataService, IApiDataService apiDataService,
-            IWindowsPlatformService windowsPlatformService, IProcessHandlingService processHandlingService, IBucketStatusService bucketStaus, IInstallationStatusService installationStatus)
+            IWindowsPlatformService windowsPlatformService, IProcessHandlingService processHandlingService, IBucketStatusService bucketStatus, IInstallationStatusService installationStatus)
             : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
         {
             _apiDataService = apiDataService;
             _installationStatus = installationStatus;
-            _bucketStatus = bucketStaus;
+            _bucketStatus = bucketStatus;
         }
 
         public ICommand ViewLoaded => new RelayCommand(async () =>

@@ -18,7 +18,7 @@ namespace ObleBex.Screens.DownloadUpdates
     public class DownloadUpdatesVM :VMBase
     {
         private readonly IApiDataService _apiDataService;
-        private readonly IInstallationStatusService _insatllationStatus;
+        private readonly IInstallationStatusService _installationStatus;
 
         private int _downloadPercentage;
         private string _downloadingFilename;
@@ -28,7 +28,7 @@ namespace ObleBex.Screens.DownloadUpdates
             : base(frameNavigationService, stateDataService, windowsPlatformService, processHandlingService)
         {
             _apiDataService = apiDataService;
-            _insatllationStatus = installationStatus;
+            _installationStatus = installationStatus;
         }
 
         public ICommand ViewLoaded => new RelayCommand(() =>
@@ -70,7 +70,7 @@ namespace ObleBex.Screens.DownloadUpdates
 
         private void DownloadUpdates(DownloadUpdatesData downloadData)
         {
-            downloadData.AppInstallLocation = _insatllationStatus.GetInstallLocationRegValue();
+            downloadData.AppInstallLocation = _installationStatus.GetInstallLocationRegValue();
             Task.Run(() => 
             {
                 _apiDataService.Download(downloadData, (progressCallback, filename) =>
@@ -128,7 +128,7 @@ namespace ObleBex.Screens.DownloadUpdates
         /// </summary>
         private void LaunchApp() 
         {
-            var appPath = _insatllationStatus.AppExeFilePath();
+            var appPath = _installationStatus.AppExeFilePath();
             _stateDataService.SetStateData(new LaunchData
             {
                 AppExePath = appPath

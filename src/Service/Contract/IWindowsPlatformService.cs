@@ -10,7 +10,7 @@ namespace ObleBex.Service.Contract
         void RemoveFile(string path, bool ignoreError = false);
         string BrowseForDirectory();
         void ShowMessage(string message, string caption);
-        void ShowCustomMessage(string title, string body, EmojiType emoji, bool closeEbaled = true, double width = 420, double height = 326);
+        void ShowCustomMessage(string title, string body, EmojiType emoji, bool closeEnabled = true, double width = 420, double height = 326);
         string[] GetCommandLineArguments();
         string GetDesktopLocation();
         string GetProgramsDirectoryLocation();
