@@ -116,11 +116,11 @@ namespace ObleBex.Service
                 var response = await RequestServer(Uris.PingURI, request);
                 var responseString = await response.Content.ReadAsStringAsync();
 
-                var hashedError = new { response.StatusCode, response.Content, response.Headers, responseString };
+                var errorDetails = new { response.StatusCode, response.Content, response.Headers, responseString };
 
                 if (!response.IsSuccessStatusCode)
                 {
-                    Logger.Error("Error trying to ping new server", hashedError.DeepDump());
+                    Logger.Error("Error trying to ping new server", errorDetails.DeepDump());
 
                     //Force Tls12 and expect100continue for the https request
                     ServicePointManager.Expect100Continue = true;

@@ -17,7 +17,7 @@ namespace ObleBex.Service
 
         #region fields
 
-        private IS3PlatformService _S3Objects;
+        private IS3PlatformService _s3PlatformService;
         private IAppRegistryService _appRegistryService;
         private readonly IInstallationStatusService _installStatus;
         readonly private List<S3Folder> _bucketList;
@@ -94,7 +94,7 @@ namespace ObleBex.Service
                PublishedS3Folders.ForEach(bucket =>
                 {
                     S3OutdatedFolder newOutDatedFolder = new S3OutdatedFolder(bucket);
-                    List<S3ObjectBasicInformation> objectsInBucket = _S3Objects.ListObjectsInFolder(bucket.StorageFolderName);
+                    List<S3ObjectBasicInformation> objectsInBucket = _s3PlatformService.ListObjectsInFolder(bucket.StorageFolderName);
                     newOutDatedFolder.OutdatedObjects = objectsInBucket;
                     outdatedS3Folders.Add(newOutDatedFolder);
                 });
@@ -112,7 +112,7 @@ namespace ObleBex.Service
             InitializeS3IfNeeded();
             try
             {
-                List<S3ObjectBasicInformation> objectsInS3 = _S3Objects.ListObjectsInFolder(s3Folder.StorageFolderName);
+                List<S3ObjectBasicInformation> objectsInS3 = _s3PlatformService.ListObjectsInFolder(s3Folder.StorageFolderName);
                 return GetOutdatedFiles(s3Folder, objectsInS3);
             }
             catch (Exception e)
@@ -131,8 +131,8 @@ namespace ObleBex.Service
             {
                 if  (s3Folder is UserGroupPluginsS3Folder)
                 {
-                    List<S3ObjectBasicInformation> s3UserGroupObjects = _S3Objects.ListObjectsInFolder(s3Folder.StorageFolderName);
-                    List<S3ObjectBasicInformation> s3StableObjects = _S3Objects.ListObjectsInFolder(stableBucket.StorageFolderName);
+                    List<S3ObjectBasicInformation> s3UserGroupObjects = _s3PlatformService.ListObjectsInFolder(s3Folder.StorageFolderName);
+                    List<S3ObjectBasicInformation> s3StableObjects = _s3PlatformService.ListObjectsInFolder(stableBucket.StorageFolderName);
                     var remainingObjects = s3StableObjects.Except(s3UserGroupObjects);
                     return GetOutdatedFiles(s3Folder, remainingObjects.ToList());
                 }
@@ -156,17 +156,17 @@ namespace ObleBex.Service
                 string[] filesInLocalBucket = Directory.GetFiles(localFolderPath);
                 foreach (var s3Object in objectsInS3)
                 {
-                    string localFileExists = filesInLocalBucket
+                    string localFilePath = filesInLocalBucket
                         .FirstOrDefault(x =>
                         Path.GetFileName(x) ==
                         s3Object.Name
                         .Substring(s3Object.Name.IndexOf("/") + 1 ));
 
-                    if (localFileExists != null)
+                    if (localFilePath != null)
                     {
-                        FileInfo localFileInfo = new FileInfo(localFileExists);
+                        FileInfo localFileInfo = new FileInfo(localFilePath);
                         long localFileSizeInBytes = localFileInfo.Length;
-                        if (File.GetLastWriteTime(localFileExists).ToUniversalTime() < s3Object.ModificationDate || localFileSizeInBytes != s3Object.Size)
+                        if (File.GetLastWriteTime(localFilePath).ToUniversalTime() < s3Object.ModificationDate || localFileSizeInBytes != s3Object.Size)
                         {
                             outdatedFolder.OutdatedObjects.Add(s3Object);
                         }
@@ -207,9 +207,9 @@ namespace ObleBex.Service
         }
         private void InitializeS3IfNeeded()
         {
-            if (_S3Objects == null)
+            if (_s3PlatformService == null)
             {
-                _S3Objects = new S3PlatformService(
+                _s3PlatformService = new S3PlatformService(
                         new S3ConfigurationObject(
                             "YOUR_AWS_ACCESS_KEY",
                             "YOUR_AWS_SECRET_KEY",
@@ -222,8 +222,8 @@ namespace ObleBex.Service
             }
             try
             {
-                if(!((S3PlatformService)_S3Objects).Initialized)
-                _S3Objects.Bootstrap();
+                if(!((S3PlatformService)_s3PlatformService).Initialized)
+                _s3PlatformService.Bootstrap();
             }
             catch (Exception e)
             {

@@ -24,17 +24,17 @@ namespace ObleBex.Service
 
         public string GetInstallLocationRegValue()
         {
-            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH);
-            return getRegValue?.ToString();
+            var regValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH);
+            return regValue?.ToString();
         }
 
         public int GetAmountOfFiles()
         {
             var numAmountOfFiles = 0;
-            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.AMOUNT_OF_FILES);
-            if (getRegValue != null)
+            var regValue = _appRegistryService.LocalRegistry(RegistryKeys.AMOUNT_OF_FILES);
+            if (regValue != null)
             {
-                numAmountOfFiles = Convert.ToInt32(getRegValue);
+                numAmountOfFiles = Convert.ToInt32(regValue);
             }
 
             return numAmountOfFiles;
@@ -42,8 +42,8 @@ namespace ObleBex.Service
 
         public string GetAppLocalDataRegValue()
         {
-            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH);
-            return getRegValue?.ToString();
+            var regValue = _appRegistryService.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH);
+            return regValue?.ToString();
         }
 
         public string AppRootFolderLocation()
@@ -76,8 +76,8 @@ namespace ObleBex.Service
 
         public int? AppInstalledVersion()
         {
-            var getRegValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER);
-            if (getRegValue != null && int.TryParse(getRegValue.ToString(), out int numAppInstalledVersion))
+            var regValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLED_VERSION_NUMBER);
+            if (regValue != null && int.TryParse(regValue.ToString(), out int numAppInstalledVersion))
             {
                 return numAppInstalledVersion;
             }

@@ -170,20 +170,20 @@ namespace ObleBex.Service
         {
             try
             {
-                using RegistryKey TLSclientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
+                using RegistryKey tlsClientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
 
-                object TLSnowClientKey = null;
+                object tlsEnabled = null;
 
-                if (TLSclientKey != null)
+                if (tlsClientKey != null)
                 {
-                    TLSnowClientKey = TLSclientKey.GetValue("Enabled");
+                    tlsEnabled = tlsClientKey.GetValue("Enabled");
                 }
 
-                if (TLSnowClientKey != null && Convert.ToBoolean(TLSnowClientKey) == false)
+                if (tlsEnabled != null && Convert.ToBoolean(tlsEnabled) == false)
                 {
                     RegistryModifier modifier = new RegistryModifier();
 
-                    modifier.Set(1, new RegistryModel($"{TLSclientKey}", true), RegistryValueKind.DWord);
+                    modifier.Set(1, new RegistryModel($"{tlsClientKey}", true), RegistryValueKind.DWord);
 
                     return true;
                 }
@@ -203,16 +203,16 @@ namespace ObleBex.Service
             {
                 using RegistryKey tlsClientKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client");
 
-                object tlsNowClientKey = null;
+                object tlsEnabled = null;
 
                 if (tlsClientKey != null)
                 {
-                    tlsNowClientKey = tlsClientKey.GetValue("Enabled");
+                    tlsEnabled = tlsClientKey.GetValue("Enabled");
                 }
 
-                if (tlsNowClientKey != null)
+                if (tlsEnabled != null)
                 {
-                    return Convert.ToBoolean(tlsNowClientKey);
+                    return Convert.ToBoolean(tlsEnabled);
                 }
             }
             catch
@@ -283,11 +283,11 @@ namespace ObleBex.Service
         {
             try
             {
-                FirewallCom managerAPI = new FirewallCom();
+                FirewallCom firewallManager = new FirewallCom();
 
                 GetCurrentExePath(out string processName, out string ruleName);
 
-                CreateRules(managerAPI, processName, ruleName);
+                CreateRules(firewallManager, processName, ruleName);
 
             }
             catch
@@ -303,14 +303,14 @@ namespace ObleBex.Service
                 Enabled = true,
             };
 
-            Rule allowExeAllPorts = new Rule(ruleName, FirewallManager.Action.Allow, ProfileType.All, ProtocolPort.Any, "All", "*", "*")
+            Rule allowExeAllPortsIn = new Rule(ruleName, FirewallManager.Action.Allow, ProfileType.All, ProtocolPort.Any, "All", "*", "*")
             {
                 ApplicationName = processName,
                 Direction = Direction.In,
                 Enabled = true,
             };
 
-            Rule allowExeAllPorts2 = new Rule(ruleName, FirewallManager.Action.Allow, ProfileType.All, ProtocolPort.Any, "All", "*", "*")
+            Rule allowExeAllPortsOut = new Rule(ruleName, FirewallManager.Action.Allow, ProfileType.All, ProtocolPort.Any, "All", "*", "*")
             {
                 ApplicationName = processName,
                 Direction = Direction.Out,
@@ -319,8 +319,8 @@ namespace ObleBex.Service
 
             if (!firewallManager.GetRules().Any(rule => rule.ApplicationName == processName))
             {
-                firewallManager.AddRule(allowExeAllPorts);
-                firewallManager.AddRule(allowExeAllPorts2);
+                firewallManager.AddRule(allowExeAllPortsIn);
+                firewallManager.AddRule(allowExeAllPortsOut);
                 firewallManager.AddAuthorizeApp(allowExe);
             }
         }

@@ -87,11 +87,11 @@ namespace ObleBex.Screens.CheckingUpdates {
         /// </summary>
         /// <param name="appInfo">App Info</param>
         /// <returns>Download data or null</returns>
-        private DownloadUpdatesData CheckForUpdates((string, int, string) appInfo) {
+        private DownloadUpdatesData CheckForUpdates((string url, int version, string group) appInfo) {
             //Check for app version and installed versio
-            var isAppNotUpToDate = _installationStatus.IsOutdated(appInfo.Item2, appInfo.Item3);
+            var isAppNotUpToDate = _installationStatus.IsOutdated(appInfo.version, appInfo.group);
             //Check for folders versions and distance with installed versions
-            var outdatedFolders = _bucketStatus.GetS3FoldersWithUpdatesNeeded(appInfo.Item3);
+            var outdatedFolders = _bucketStatus.GetS3FoldersWithUpdatesNeeded(appInfo.group);
 
             //If the app is up to date and there is no outdated folder, go to
             //LaunchApp()
@@ -100,9 +100,9 @@ namespace ObleBex.Screens.CheckingUpdates {
 
             //Set the data
             return new DownloadUpdatesData {
-                Url = appInfo.Item1,
-                Group = appInfo.Item3,
-                Version = appInfo.Item2,
+                Url = appInfo.url,
+                Group = appInfo.group,
+                Version = appInfo.version,
                 IsAppOutdated = isAppNotUpToDate,
                 OutdatedFolders = outdatedFolders
             };

@@ -93,14 +93,14 @@ namespace ObleBex.Screens.Download
             }
         });
 
-        private void OnDownloadInProgress(int progressCallback, string filename) 
+        private void OnDownloadInProgress(int progress, string filename) 
         {
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 //Bandage to reduce UI overload during download.
-                if (progressCallback % 2 == 0)
+                if (progress % 2 == 0)
                 {
-                    DownloadPercentage = progressCallback;
+                    DownloadPercentage = progress;
                     if (filename == null)
                     {
                         return;

@@ -73,14 +73,14 @@ namespace ObleBex.Screens.DownloadUpdates
             downloadData.AppInstallLocation = _installationStatus.GetInstallLocationRegValue();
             Task.Run(() => 
             {
-                _apiDataService.Download(downloadData, (progressCallback, filename) =>
+                _apiDataService.Download(downloadData, (progress, filename) =>
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
                         //Bandage to reduce UI overload during download.
-                        if (progressCallback % 2 == 0)
+                        if (progress % 2 == 0)
                         {
-                            DownloadPercentage = progressCallback;
+                            DownloadPercentage = progress;
                             if (filename != null)
                             {
                                 if (filename.Contains("Skins"))

@@ -43,9 +43,9 @@ namespace ObleBex.Screens.Installation
                     {
                         var installationData = _stateDataService.GetStateData() as InstallationData;
 
-                        _installerService.Install(installationData.DownloadResult.InstallInfo, (per) => {
+                        _installerService.Install(installationData.DownloadResult.InstallInfo, (percentage) => {
                             //install callback
-                            UpdateProgress(per);
+                            UpdateProgress(percentage);
                         }, async (result) => {
                             //on finish
                             //an error happened during install
@@ -169,14 +169,14 @@ namespace ObleBex.Screens.Installation
             }
         }
 
-        void UpdateProgress(int per)
+        void UpdateProgress(int percentage)
         {
             //when dispatching action is thrown with no redraw. 
             //We will reduce this by half to make things faster.
             DispatcherHelper.CheckBeginInvokeOnUI(() => {
-                if ((per % 2) == 0)
+                if ((percentage % 2) == 0)
                 {
-                    InstallationPercentage = per;
+                    InstallationPercentage = percentage;
                 }
             });
         }
