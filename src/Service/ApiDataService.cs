@@ -159,10 +159,10 @@ namespace ObleBex.Service
                 var response = await RequestServer(Uris.PingOldServerURI, new HashedRequest());
 
 
-                if (response.IsSuccessStatusCode && (int) response.StatusCode == 200)
+                if (response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                     return true;
 
-                if ((int) response.StatusCode != 204)
+                if (response.StatusCode != HttpStatusCode.NoContent)
                     Logger.Error(
                         "Ping on backup server returned a response that is not 200 nor 204.\n\nResponse:\n\n {0}", response.DeepDump());
             }

@@ -71,7 +71,7 @@ namespace ObleBex.Service
                 using RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey("jurojin", true);
                 regKey.SetValue("URL Protocol", string.Empty);
                 using RegistryKey regKeyCommand = regKey.CreateSubKey("shell\\open\\command");
-                string installationFolder = LocalRegistry("InstallationFilePath").ToString();
+                string installationFolder = LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH).ToString();
                 regKeyCommand.SetValue(string.Empty, Path.Combine(installationFolder, "Jurojin")+"\\JurojinCommand.exe %1");
                 return true;
             }

@@ -42,7 +42,7 @@ namespace ObleBex.Service
                 Type t = Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8"));
                 dynamic shell = Activator.CreateInstance(t);
                 IWshShortcut lnk = shell.CreateShortcut(shortcutFullPath);
-                lnk.Description = shortcutDescription; ;
+                lnk.Description = shortcutDescription;
                 lnk.IconLocation = Path.Combine(shortcutIconPath, shortcutIconName);
                 lnk.TargetPath = Path.Combine(targetFileLocation, targetName);
                 Logger.Information("shortcut data: \n\n" + lnk.IconLocation + "\n" + lnk.TargetPath);

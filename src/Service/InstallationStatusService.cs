@@ -24,8 +24,7 @@ namespace ObleBex.Service
 
         public string GetInstallLocationRegValue()
         {
-            var regValue = _appRegistryService.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH);
-            return regValue?.ToString();
+            return _appRegistryService.LocalRegistry(RegistryKeys.INSTALLATION_FILE_PATH)?.ToString();
         }
 
         public int GetAmountOfFiles()
@@ -42,8 +41,7 @@ namespace ObleBex.Service
 
         public string GetAppLocalDataRegValue()
         {
-            var regValue = _appRegistryService.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH);
-            return regValue?.ToString();
+            return _appRegistryService.LocalRegistry(RegistryKeys.APP_LOCALDATA_PATH)?.ToString();
         }
 
         public string AppRootFolderLocation()
@@ -55,17 +53,13 @@ namespace ObleBex.Service
         public string AppLauncherLocation()
         {
             var installRegValue = GetInstallLocationRegValue();
-            var launcherDirectory = Path.Combine(installRegValue, Paths.AppInstallationDirectoryName, Paths.AppLauncherDirectoryName);
-            return launcherDirectory;
+            return Path.Combine(installRegValue, Paths.AppInstallationDirectoryName, Paths.AppLauncherDirectoryName);
         }
 
         public string AppExeFilePath()
         {
             var installRegValue = GetInstallLocationRegValue();
-            var appInstalledDir = Path.Combine(installRegValue, Paths.AppInstallationDirectoryName);
-            var appExePath = Path.Combine(appInstalledDir, Paths.AppExeName);
-
-            return appExePath;
+            return Path.Combine(installRegValue, Paths.AppInstallationDirectoryName, Paths.AppExeName);
         }
 
         public string AppPreferredLocalDataFolderLocation()

@@ -31,8 +31,6 @@ namespace ObleBex.Service
 
         public bool IsExeRunning(string processName, string exePathSegment)
         {
-            Process.GetProcessesByName(processName);
-
             return Process.GetProcessesByName(processName).FirstOrDefault(p => p.MainModule.FileName.StartsWith(exePathSegment)) != null;
         }
 
@@ -51,18 +49,14 @@ namespace ObleBex.Service
         {
             var target = _installationStatus.AppRootFolderLocation();
 
-            string appToCheckFor = Paths.AppExeName;
-
-            LaunchProgram(Path.Combine(target, appToCheckFor), arguments);
+            LaunchProgram(Path.Combine(target, Paths.AppExeName), arguments);
         }
 
         public bool IsAppRunning()
         {
             var target = _installationStatus.AppRootFolderLocation();
 
-            string exeName = Paths.AppExeName;
-
-            return IsExeRunning(Path.GetFileNameWithoutExtension(exeName), target);
+            return IsExeRunning(Path.GetFileNameWithoutExtension(Paths.AppExeName), target);
         }
 
         public void CopyCurrentExecutingAssembly(string targetPath)

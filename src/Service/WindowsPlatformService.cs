@@ -147,23 +147,17 @@ namespace ObleBex.Service
 
         public string[] GetCommandLineArguments()
         {
-            string[] argz = Environment.GetCommandLineArgs();
-
-            return argz;
+            return Environment.GetCommandLineArgs();
         }
 
         public string GetDesktopLocation()
         {
-            string desktopfolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-
-            return desktopfolder;
+            return Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
         }
 
         public string GetProgramsDirectoryLocation()
         {
-            string startMenuFolder = Environment.GetFolderPath(Environment.SpecialFolder.Programs);
-
-            return startMenuFolder;
+            return Environment.GetFolderPath(Environment.SpecialFolder.Programs);
         }
 
         public bool SetTLS()

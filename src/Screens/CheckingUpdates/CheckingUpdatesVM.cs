@@ -111,7 +111,7 @@ namespace ObleBex.Screens.CheckingUpdates {
         private void LaunchApp() {
             var exePath = _installationStatus.AppExeFilePath();
             _stateDataService.SetStateData(new LaunchData { AppExePath = exePath });
-            _frameNavigationService.NavigateTo(Global.ScreenKeys.LAUNCH_PAGE);
+            _frameNavigationService.NavigateTo(LAUNCH_PAGE);
         }
     }
 }

@@ -83,11 +83,11 @@ namespace ObleBex.Screens.DownloadUpdates
                             DownloadPercentage = progress;
                             if (filename != null)
                             {
-                                if (filename.Contains("Skins"))
+                                if (filename.Contains(Paths.SkinsFolder))
                                 {
                                     DownloadingFilename = "Getting some magic...This may take some minutes";
                                 }
-                                else if (filename.Contains("Plugins"))
+                                else if (filename.Contains(Paths.PluginsFolder))
                                 {
                                     DownloadingFilename = "Polishing the dealer's button...This may take some minutes";
                                 }

@@ -40,7 +40,7 @@ namespace ObleBex.Screens.Launch
                     string appToken = await _apiDataService.GetAppVerificationToken();
 
 					Logger.Information("Launcher launching app.."
-					+"\n\n"+Uris.ServerURI+"/", new object[0]);
+					+"\n\n"+Uris.ServerURI+"/");
 					_processHandlingService.LaunchApp(appToken + " " + Uris.ServerURI + "/");
 					_processHandlingService.ExitApp();
 				}
