@@ -89,10 +89,10 @@ namespace ObleBex.Service
             try
             {
                 string launcherFolderpath = _installStatus.AppLauncherLocation();
-                string thisexeName = Assembly.GetExecutingAssembly().Location;
+                string thisExePath = Assembly.GetExecutingAssembly().Location;
                 string thisexefriendlyName = AppDomain.CurrentDomain.FriendlyName;
 
-                if (!thisexeName.Contains("Launcher") && thisexefriendlyName.Contains("Installer"))
+                if (!thisExePath.Contains("Launcher") && thisexefriendlyName.Contains("Installer"))
                 {
                     Logger.Information("As exe is installer will try to replace launcher file");
 
