@@ -52,14 +52,12 @@ namespace ObleBex.Service
 
         public string AppLauncherLocation()
         {
-            var installRegValue = GetInstallLocationRegValue();
-            return Path.Combine(installRegValue, Paths.AppInstallationDirectoryName, Paths.AppLauncherDirectoryName);
+            return Path.Combine(AppRootFolderLocation(), Paths.AppLauncherDirectoryName);
         }
 
         public string AppExeFilePath()
         {
-            var installRegValue = GetInstallLocationRegValue();
-            return Path.Combine(installRegValue, Paths.AppInstallationDirectoryName, Paths.AppExeName);
+            return Path.Combine(AppRootFolderLocation(), Paths.AppExeName);
         }
 
         public string AppPreferredLocalDataFolderLocation()
